@@ -396,6 +396,22 @@ public partial class CompositeBridgesObject
     }
 
     /// <summary>
+    /// Calls the method named method_name on dispatch with args in order and returns its result.
+    /// </summary>
+    public object Invoke(string method_name, object[] args)
+    {
+        return dispatch.GetType().InvokeMember(method_name, BindingFlags.InvokeMethod, null, dispatch, args);
+    }
+
+    /// <summary>
+    /// Makes dispatch a new instance of the named type from the shared assembly.
+    /// </summary>
+    public void CreateInstance(string type_name)
+    {
+        dispatch = Activator.CreateInstance(Asm.GetType(type_name, true));
+    }
+
+    /// <summary>
     /// Every instance shares the same assembly, so the last call wins for all of them.
     /// </summary>
     public void SetAssembly(Assembly asm_)
@@ -417,5 +433,25 @@ public partial class CompositeBridgesObject
         // Suppressing first means cleanup never runs twice, even if ReleaseNative throws.
         GC.SuppressFinalize(this);
         ReleaseNative();
+    }
+
+    ~CompositeBridgesObject()
+    {
+        ReleaseNative();
+    }
+
+    /// <summary>
+    /// Frees the GC handle held in dobj and zeroes it; does nothing while dobj is 0.
+    /// </summary>
+    private unsafe void ReleaseNative()
+    {
+        if (dobj == 0)
+        {
+            return;
+        }
+        fixed (int* slot = &dobj)
+        {
+            GcHandleRef.ReleaseHandle((GcHandleRef*)slot);
+        }
     }
 }

@@ -1,5 +1,6 @@
 using Microsoft.VisualC;
 using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
 using System;
 using System.Windows.Forms;
 
@@ -19,6 +20,35 @@ public unsafe partial class EventHandlerClass
     protected int Method;
 
     protected int Factory;
+
+    public EventHandlerClass(CrossObject* this_, string func_name, int receiver, int method, int factory)
+    {
+        This = this_;
+        FuncName = func_name;
+        Receiver = receiver;
+        Method = method;
+        Factory = factory;
+    }
+
+    /// <summary>
+    /// Hands sender and e to the native function as GC handles, freed once it returns; e is the
+    /// same object, so what the native side sets on it stays after the call.
+    /// </summary>
+    protected void FireEvent(object sender, EventArgs e)
+    {
+        int sender_handle = GCHandle.ToIntPtr(GCHandle.Alloc(sender)).ToInt32();
+        int e_handle = GCHandle.ToIntPtr(GCHandle.Alloc(e)).ToInt32();
+        try
+        {
+            CrossObject.EventFunction fire = Marshal.GetDelegateForFunctionPointer<CrossObject.EventFunction>(This->Function);
+            fire(FuncName, Receiver, Method, Factory, sender_handle, e_handle);
+        }
+        finally
+        {
+            GcHandleRef.ReleaseHandle((GcHandleRef*)&sender_handle);
+            GcHandleRef.ReleaseHandle((GcHandleRef*)&e_handle);
+        }
+    }
 
     /// <summary>
     /// Each overload matches one Windows Forms delegate signature so it can be attached directly,
