@@ -10,27 +10,24 @@ namespace DotNET_Bridge;
 internal struct GcHandleRef
 {
     /// <summary>
-    /// Allocates a new handle to the same target, so thisp and other can each be released on their
+    /// Allocates a new handle to the same target, so slot and other can each be released on their
     /// own without freeing the other's.
     /// </summary>
-    public static unsafe void CopyHandle(GcHandleRef* thisp, GcHandleRef* other)
+    public static unsafe void CopyHandle(GcHandleRef* slot, GcHandleRef* other)
     {
-        IntPtr value = new IntPtr(*(int*)other);
-        IntPtr intPtr;
-        GCHandle gcHandle = (GCHandle)value;
-        intPtr = (IntPtr)GCHandle.Alloc(gcHandle.Target);
-        *(int*)thisp = (int)intPtr.ToPointer();
+        GCHandle gcHandle = (GCHandle)new IntPtr(*(int*)other);
+        IntPtr intPtr = (IntPtr)GCHandle.Alloc(gcHandle.Target);
+        *(int*)slot = (int)intPtr.ToPointer();
     }
 
     /// <summary>
     /// Frees the handle and zeroes the slot; calling again on the zeroed slot tries to free handle
     /// 0.
     /// </summary>
-    public static unsafe void ReleaseHandle(GcHandleRef* thisp)
+    public static unsafe void ReleaseHandle(GcHandleRef* slot)
     {
-        IntPtr value = new IntPtr(*(int*)thisp);
-        GCHandle gcHandle = (GCHandle)value;
+        GCHandle gcHandle = (GCHandle)new IntPtr(*(int*)slot);
         gcHandle.Free();
-        *(int*)thisp = 0;
+        *(int*)slot = 0;
     }
 }
